@@ -9,13 +9,19 @@ using TabTale.Plugins.PSDK;
 using UnityEngine;
 using Xunit;
 
-public class AdTests : GameTest
+public class AdTests : GameTest, IDisposable
 {
 	private TallenorAdRewardController mAds;
+	private string mFolder = Directory.CreateTempSubdirectory().FullName;
 
 	public AdTests()
 	{
 		mAds = TallenorAdRewardController.SharedController;
+	}
+
+	public void Dispose()
+	{
+		Directory.Delete(mFolder, true);
 	}
 
 	[Fact]
@@ -43,12 +49,12 @@ public class AdTests : GameTest
 		Assert.Equal(new[] { false, false }, results);
 	}
 
-	private static GameUIDressIconSpriteButton Icon(GameObject pGrid)
+	private static GameUIDressIconSpriteButton Icon(GameObject pGrid, bool pIsLocked = true)
 	{
 		GameObject icon = new GameObject("icon");
 		icon.transform.parent = pGrid.transform;
 		TallenorDressStyleCategoryItemData item = new TallenorDressStyleCategoryItemData();
-		item.StyleItemInfo.modelItem.isLocked = true;
+		item.StyleItemInfo.modelItem.isLocked = pIsLocked;
 		GameUIDressIconSpriteButton button = icon.AddComponent<GameUIDressIconSpriteButton>();
 		button.ItemData = item;
 		return button;
@@ -70,9 +76,11 @@ public class AdTests : GameTest
 		grid.AddComponent<UIGrid>();
 		GameUIDressIconSpriteButton first = Icon(grid);
 		GameUIDressIconSpriteButton second = Icon(grid);
+		GameUIDressIconSpriteButton free = Icon(grid, false);
+		free.Locked = true;
 		new GameObject().AddComponent<GameUnlockStyleItemController>().ShowRewardAdsUnlockItem(first, EffectPrefab());
 		Host.Run(1f);
-		Assert.True(!first.Locked && second.Locked);
+		Assert.True(!first.Locked && second.Locked && !free.Locked);
 		Assert.True(TallenorDressController.SharedController.IsRewardUnlockDressItem(((TallenorDressStyleCategoryItemData)first.ItemData).StyleItemInfo.modelItem));
 		Assert.True(first.GetComponentInChildren<ParticleSystem>().isPlaying);
 		Host.Run(1.5f);
@@ -177,9 +185,9 @@ public class AdTests : GameTest
 		return result;
 	}
 
-	private static string FileUrl(string pName, string pText)
+	private string FileUrl(string pName, string pText)
 	{
-		string path = Path.Combine(Directory.CreateTempSubdirectory().FullName, pName);
+		string path = Path.Combine(mFolder, pName);
 		File.WriteAllText(path, pText);
 		return "file://" + path;
 	}
@@ -207,7 +215,7 @@ public class AdTests : GameTest
 	public void AdImageIsCachedByNameAndVersion()
 	{
 		string url = FileUrl("banner.png", "png");
-		Application.temporaryCachePath = Directory.CreateTempSubdirectory().FullName;
+		Application.temporaryCachePath = Directory.CreateDirectory(Path.Combine(mFolder, "cache")).FullName;
 		string cached = Path.Combine(Application.temporaryCachePath, "banner_3.png");
 		Assert.NotNull(Download<Texture2D>(a => new TallenorAdDownloadManager().DownloadImage(url, 3, a)));
 		Assert.Equal("png", File.ReadAllText(cached));
@@ -231,6 +239,7 @@ public class AdTests : GameTest
 		handle.SendMessage("OnDrag", new Vector2(100f, 0f));
 		Assert.Equal(150f, handle.transform.localPosition.x, 3);
 		Assert.Equal(138f / 280f, drag.mSlider.value, 5);
+		handle.SendMessage("OnDrag", new Vector2(1000f, 0f));
 		handle.SendMessage("OnDrag", new Vector2(1000f, 0f));
 		Assert.Equal(292f, handle.transform.localPosition.x);
 		Assert.Equal(1f, drag.mSlider.value);

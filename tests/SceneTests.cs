@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using RenreRia.GlobalCommon;
-using TabTale.Plugins.PSDK;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -101,6 +100,7 @@ public class SceneTests : GameTest
 		Host.Run(3f);
 		Assert.Equal("Dress", Application.loadedLevelName);
 		Host.Click(GameButtonId.Common_Store);
+		Assert.Null(Find<GameSceneLockMask>());
 		Host.Run(3f);
 		Assert.Equal("Store", Application.loadedLevelName);
 		Assert.Equal(GameSceneId.Dress, controller.EnterStoreFromScene);
