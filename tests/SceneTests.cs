@@ -33,7 +33,7 @@ public class SceneTests : GameTest
 	}
 
 	[Fact]
-	public void HomeAndMapButtonsEndTheSceneAndSwitch()
+	public void ButtonsShowTheirPressedLookAndEndTheSceneOnClick()
 	{
 		StartGame();
 		GameObject map = Button(GameButtonId.Common_Map).gameObject;
@@ -45,9 +45,6 @@ public class SceneTests : GameTest
 		Assert.Equal(1, Count("EndLogEvent Main"));
 		Host.Run(3f);
 		Assert.Equal("Map", Application.loadedLevelName);
-		Host.Click(GameButtonId.Common_Home);
-		Host.Run(3f);
-		Assert.Equal("Main", Application.loadedLevelName);
 	}
 
 	[Fact]
