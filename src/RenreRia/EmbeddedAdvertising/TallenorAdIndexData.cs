@@ -33,12 +33,21 @@ namespace RenreRia.EmbeddedAdvertising
 			
 			foreach (JSONObject ad in ads)
 			{
-				if (ad == null || ad.GetString("image") == null || ad.GetNumber("version") == null || ad.GetString("link") == null)
+				if (ad == null)
 				{
 					return null;
 				}
 				
-				indexData.Ads.Add(new AdItem { ImageUrl = ad.GetString("image"), ImageVersion = (int)ad.GetNumber("version"), Link = ad.GetString("link") });
+				string imageUrl = ad.GetString("image");
+				double? imageVersion = ad.GetNumber("version");
+				string link = ad.GetString("link");
+				
+				if (imageUrl == null || imageVersion == null || link == null)
+				{
+					return null;
+				}
+				
+				indexData.Ads.Add(new AdItem { ImageUrl = imageUrl, ImageVersion = (int)imageVersion, Link = link });
 			}
 			
 			return indexData;
