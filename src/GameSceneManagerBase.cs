@@ -356,7 +356,8 @@ public abstract class GameSceneManagerBase : TallenorSceneManagerBase
 		}
 		
 		// When the requested clip is already assigned and both it and the request are looping, the
-		// sound is left running without a restart.
+		// sound is left running without a restart; when only the loop setting differs, it is
+		// switched in place.
 		if (audio.clip != null && audio.clip.name == pAudioData.AudioResourceName)
 		{
 			if (audio.loop && pAudioData.AudioIsLoop)
@@ -367,14 +368,16 @@ public abstract class GameSceneManagerBase : TallenorSceneManagerBase
 			if (audio.loop)//循环->单次
 			{
 				audio.loop = false;
+				return;
 			}
-			else
+			else if (pAudioData.AudioIsLoop)
 			{
 				audio.loop = true;//单次->循环
 				if (!audio.isPlaying)
 				{
 					audio.Play();
 				}
+				return;
 			}
 		}
 		

@@ -77,6 +77,7 @@ public class GameUnlockStyleItemController : MonoBehaviour
 			{
 				oldEffects.audio.Stop();
 			}
+			oldEffects.transform.parent = null;
 			Destroy(oldEffects.gameObject);
 		}
 		

@@ -154,7 +154,7 @@ public class TallenorAdRewardController : MonoBehaviour
 			analyticsService = PSDKMgr.Instance.GetAnalyticsService(true);
 			
 			// If analytics is unavailable, this returns here and the lifecycle settings below are
-			// not applied. The Activities* logging methods then call a null service.
+			// not applied. The Activities* logging methods then log nothing.
 			if (analyticsService == null)
 			{
 				Debug.LogError("PSDK Analytics was not initialized, please check psdk json configuration !");
@@ -193,37 +193,37 @@ public class TallenorAdRewardController : MonoBehaviour
 	{	
 
 		Debug.Log("TallenorAdRewardController" + " -> " + "ActivitiesNumberCountNotWithPara");
-		analyticsService.LogEvent(pEvent, null, false);
+		analyticsService?.LogEvent(pEvent, null, false);
 	}
 	
 	public void ActivitiesTimeCountNotWithPara (string pEvent)
 	{	
 		Debug.Log("TallenorAdRewardController" + " -> " + "ActivitiesTimeCountNotWithPara");
-		analyticsService.LogEvent(pEvent, null, true);
+		analyticsService?.LogEvent(pEvent, null, true);
 	}
 	
 	public void EndActivitiesTimeCountNotWithPara (string pEvent)
 	{	
 		Debug.Log("TallenorAdRewardController" + " -> " + "EndActivitiesTimeCountNotWithPara");
-		analyticsService.EndLogEvent(pEvent, null);
+		analyticsService?.EndLogEvent(pEvent, null);
 	}
 	
 	public void ActivitiesNumberCount (string pEvent, Dictionary<string, string> pPara)
 	{	
 		Debug.Log("TallenorAdRewardController" + " -> " + "ActivitiesNumberCountWithPara");
-		analyticsService.LogEvent(pEvent, pPara, false);
+		analyticsService?.LogEvent(pEvent, pPara, false);
 	}
 	
 	public void ActivitiesTimeCount (string pEvent, Dictionary<string, string> pPara)
 	{	
 		Debug.Log("TallenorAdRewardController" + " -> " + "ActivitiesTimeCountWithPara");
-		analyticsService.LogEvent(pEvent, pPara, true);
+		analyticsService?.LogEvent(pEvent, pPara, true);
 	}
 	
 	public void EndActivitiesTimeCount (string pEvent, Dictionary<string, string> pPara)
 	{	
 		Debug.Log("TallenorAdRewardController" + " -> " + "EndActivitiesTimeCountWithPara");
-		analyticsService.EndLogEvent(pEvent, pPara);
+		analyticsService?.EndLogEvent(pEvent, pPara);
 	}
 
 	IEnumerator analyticsEventsTestCoro(IPsdkAnalytics analyticsService)
@@ -298,9 +298,11 @@ public class TallenorAdRewardController : MonoBehaviour
 			// this video's outcome.
 			ResetAdsStatus();
 			
-			// When ShowAd fails, no close event follows.
+			// When ShowAd fails, no close event follows, so the video counts as closed without reward.
 			if (!_rewardedAdsService.ShowAd ())
 			{
+				mIsAdsClosed = true;
+				mResultNotified = true;
 				return;
 			}
 			
@@ -450,9 +452,12 @@ public class TallenorAdRewardController : MonoBehaviour
 	
 	public bool AppShelfLocationIsReady (string pLocation = "moreApps")
 	{
-		// This checks the location manager but queries the app shelf, so it returns false until
-		// InitAdReward or an interstitial call has fetched the manager.
-		if (_locationManager == null)
+		if (_appShelf == null)
+		{
+			_appShelf = PSDKMgr.Instance.GetAppShelf ();
+		}
+		
+		if (_appShelf == null)
 		{
 
 			Debug.LogError("Null -- appShelf");
@@ -460,7 +465,7 @@ public class TallenorAdRewardController : MonoBehaviour
 		}
 		
 		Debug.Log ("AppShelf::IsLocationReady:" + pLocation);
-		return  PSDKMgr.Instance.GetAppShelf().IsLocationReady(pLocation);
+		return  _appShelf.IsLocationReady(pLocation);
 	}
 	
 	//Instanly called when Location is loaded
@@ -560,14 +565,14 @@ public class TallenorAdRewardController : MonoBehaviour
 	private IEnumerator showSessionStartCoro (Action finishDelegate)
 	{
 		
-		// Calls made while a popup attempt is running only queue their delegate. Queued delegates
-		// run when that attempt finishes.
+		// Every delegate is queued; calls made while a popup attempt is running add only their
+		// delegate. Queued delegates run when that attempt finishes.
+		if (finishDelegate != null)
+		{
+			_finishDelegates.Add(finishDelegate);
+		}
 		if (_showSessionStartCoroInProgress)
 		{
-			if (finishDelegate != null)
-			{
-				_finishDelegates.Add(finishDelegate);
-			}
 			yield break;
 		}
 
@@ -602,6 +607,7 @@ public class TallenorAdRewardController : MonoBehaviour
 			{
 				yield return new WaitForSeconds (.5f);
 			}
+			www.Dispose ();
 			timeout -= .5f;
 		}
 		

@@ -73,6 +73,8 @@ namespace TabTale.Plugins.PSDK
 		public static PSDKMgr Instance = new PSDKMgr();
 		/// <summary>Set by a test: the next rewarded ads close without reward.</summary>
 		public bool RewardedAdSkippedForTest;
+		/// <summary>Set by a test: ShowAd fails although an ad is ready.</summary>
+		public bool ShowAdFailsForTest;
 		private HashSet<string> mLoadedLocations = new HashSet<string>();
 		private string mShowingLocation;
 		private bool mAdPlaying;
@@ -121,7 +123,7 @@ namespace TabTale.Plugins.PSDK
 
 		public bool ShowAd()
 		{
-			if (!IsAdReady())
+			if (!IsAdReady() || ShowAdFailsForTest)
 			{
 				return false;
 			}

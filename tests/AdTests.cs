@@ -47,6 +47,11 @@ public class AdTests : GameTest, IDisposable
 		mAds.StartCoroutine(mAds.PlayRewardVideo(results.Add));
 		Host.Run(1f);
 		Assert.Equal(new[] { false, false }, results);
+		PSDKMgr.Instance.ShowAdFailsForTest = true;
+		mAds.StartCoroutine(mAds.PlayRewardVideo(results.Add));
+		Host.Run(1f);
+		Assert.Equal(new[] { false, false, false }, results);
+		Assert.True(TallenorGlobalDefs.Settings_MusicIsOn);
 	}
 
 	private static GameUIDressIconSpriteButton Icon(GameObject pGrid, bool pIsLocked = true)
@@ -161,6 +166,10 @@ public class AdTests : GameTest, IDisposable
 		Assert.True(finished && !uiCamera.useTouch && !uiCamera.useMouse);
 		Engine.Frame();
 		Assert.True(uiCamera.useTouch && uiCamera.useMouse);
+		finished = false;
+		mAds.showPopUp(() => finished = true);
+		Engine.Frame();
+		Assert.True(finished);
 	}
 
 	[Fact]
