@@ -32,8 +32,7 @@ public class GameSliderDrag : MonoBehaviour {
 			mDragDisValue += Time.deltaTime * pPos.x * mSliderDragFactorValue ;
 			// Handle x stays in 12..292; 12 maps to slider 0 and 292 to 1, so x 152 gives 0.5.
 			mDragDisValue = Mathf.Clamp( mDragDisValue , 12 , 292 ) ;
-			float sliderVale = (mDragDisValue - 12f) / 280f;
-			mSlider.value = sliderVale;
+			mSlider.value = (mDragDisValue - 12f) / 280f;
 			transform.localPosition = new Vector3(mDragDisValue,transform.localPosition.y,transform.localPosition.z);
 		}
 	}
