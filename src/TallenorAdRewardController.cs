@@ -18,9 +18,9 @@ public class TallenorAdRewardController : MonoBehaviour
 
 			if (mTallenorAdRewardController == null)
 			{
-				GameObject load = new GameObject("TallenorAdRewardController");
+				GameObject controllerObject = new GameObject("TallenorAdRewardController");
 
-				mTallenorAdRewardController = load.AddComponent<TallenorAdRewardController>();
+				mTallenorAdRewardController = controllerObject.AddComponent<TallenorAdRewardController>();
 			}
 
 			return mTallenorAdRewardController;
@@ -51,9 +51,9 @@ public class TallenorAdRewardController : MonoBehaviour
 			
 			// The music setting is saved here and restored once the ad closes, so audio does not
 			// overlap the ad.
-			bool pIsMusicOn = mGameMainController.MusicIsOn;
+			bool isMusicOn = mGameMainController.MusicIsOn;
 			
-			if (pIsMusicOn)
+			if (isMusicOn)
 			{
 				mGameMainController.MusicIsOn = false;
 			}
@@ -67,7 +67,7 @@ public class TallenorAdRewardController : MonoBehaviour
 				yield return new WaitForEndOfFrame ();
 			}
 			
-			mGameMainController.MusicIsOn = pIsMusicOn;
+			mGameMainController.MusicIsOn = isMusicOn;
 			
 			while (!mResultNotified)
 			{
