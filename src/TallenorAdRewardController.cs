@@ -298,11 +298,10 @@ public class TallenorAdRewardController : MonoBehaviour
 			// this video's outcome.
 			ResetAdsStatus();
 			
-			// When ShowAd fails, no close event follows, so the video counts as closed without reward.
+			// When ShowAd fails, no close event follows, so the video is closed here without reward.
 			if (!_rewardedAdsService.ShowAd ())
 			{
-				mIsAdsClosed = true;
-				mResultNotified = true;
+				OnRewardedVideoClosedWithResult (false);
 				return;
 			}
 			
